@@ -150,6 +150,9 @@ namespace UDUninstall
               int sam,
               out IntPtr phkResult);
 
+        [DllImport("advapi32.dll")]
+        static extern int RegCloseKey(IntPtr hKey);
+
 		[DllImport("advapi32.dll", SetLastError=true)]
 		static extern bool AllocateAndInitializeSid(
 		  ref SID_IDENTIFIER_AUTHORITY pIdentifierAuthority,
@@ -166,6 +169,9 @@ namespace UDUninstall
 
 		[DllImport("advapi32.dll")]
 		static extern UInt32 GetLengthSid(IntPtr pSid);
+
+		[DllImport("advapi32.dll")]
+		static extern IntPtr FreeSid(IntPtr pSid);
 
 		[DllImport("advapi32.dll", SetLastError=true)]
 		static extern bool InitializeAcl(
@@ -327,74 +333,83 @@ namespace UDUninstall
                 return;
             }
 			// At this point, the handle to the key has been obtained.
-		
-			// This is for the interactive users SID
-			byte[] localSystemAuthority = new byte[6] {0, 0, 0, 0, 0, 5};
-			SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(localSystemAuthority);
-			IntPtr pSid;
 
-			if(!AllocateAndInitializeSid(
-                  ref pIdentifierAuthority,
-				  1,
-				  (int)SECURITY_INTERACTIVE_RID,
-				  0,
-				  0,
-				  0,
-				  0,
-				  0,
-				  0,
-				  0,
-				  out pSid)
-				  )
-            {
-                return;
-            }
+			IntPtr pSid = IntPtr.Zero;
+			try
+			{
+				// This is for the interactive users SID
+				byte[] localSystemAuthority = new byte[6] {0, 0, 0, 0, 0, 5};
+				SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(localSystemAuthority);
+
+				if(!AllocateAndInitializeSid(
+                      ref pIdentifierAuthority,
+					  1,
+					  (int)SECURITY_INTERACTIVE_RID,
+					  0,
+					  0,
+					  0,
+					  0,
+					  0,
+					  0,
+					  0,
+					  out pSid)
+					  )
+                {
+                    return;
+                }
 			
-			byte [] pAcl;
-			uint aclLength;
+				byte [] pAcl;
+				uint aclLength;
 
-			// The ACL is sized for exactly one ACE holding a one-subauthority SID. That is an
-			// 8-byte ACL header plus a 20-byte ACE (4 header, 4 mask, 12-byte SID: 1 revision, 1
-			// count, 6 authority, 4 subauthority), 28 bytes in all. Adding a second ACE or a
-			// longer SID needs a larger buffer, or AddAccessAllowedAceEx fails.
-			aclLength = 28;
-			pAcl = new byte[aclLength];
-            if(!InitializeAcl(pAcl, aclLength,  ACL_REVISION))
-            {
-                return;
-            }
+				// The ACL is sized for exactly one ACE holding a one-subauthority SID. That is an
+				// 8-byte ACL header plus a 20-byte ACE (4 header, 4 mask, 12-byte SID: 1 revision, 1
+				// count, 6 authority, 4 subauthority), 28 bytes in all. Adding a second ACE or a
+				// longer SID needs a larger buffer, or AddAccessAllowedAceEx fails.
+				aclLength = 28;
+				pAcl = new byte[aclLength];
+                if(!InitializeAcl(pAcl, aclLength,  ACL_REVISION))
+                {
+                    return;
+                }
 
-			// Add the access-allowed ACE
-            if(!AddAccessAllowedAceEx(pAcl, ACL_REVISION,
-				ACE_FLAGS.OBJECT_INHERIT_ACE |
-				ACE_FLAGS.CONTAINER_INHERIT_ACE,
-               ACCESS_MASK.KEY_ALL_ACCESS, pSid))
-            {
-                return;
-            }
+				// Add the access-allowed ACE
+                if(!AddAccessAllowedAceEx(pAcl, ACL_REVISION,
+					ACE_FLAGS.OBJECT_INHERIT_ACE |
+					ACE_FLAGS.CONTAINER_INHERIT_ACE,
+                   ACCESS_MASK.KEY_ALL_ACCESS, pSid))
+                {
+                    return;
+                }
 
-			// Initialize a security descriptor.
-			SECURITY_DESCRIPTOR sd = new SECURITY_DESCRIPTOR();
-			if(!InitializeSecurityDescriptor(
-				ref sd,
-				SECURITY_DESCRIPTOR_REVISION ))
-			{
-                return;
+				// Initialize a security descriptor.
+				SECURITY_DESCRIPTOR sd = new SECURITY_DESCRIPTOR();
+				if(!InitializeSecurityDescriptor(
+					ref sd,
+					SECURITY_DESCRIPTOR_REVISION ))
+				{
+                    return;
+				}
+				// Add the ACL to the security descriptor.
+				if(!SetSecurityDescriptorDacl(
+					ref sd,
+					true,     // bDaclPresent flag
+					new IntPtr(0),   // pDacl
+					true))    // bDaclDefaulted
+				{
+                    return;
+				}
+				// Only the DACL is written, because DACL_SECURITY_INFORMATION is the only flag passed,
+				// so the owner and SACL stay as they were. The key was opened with just WRITE_DAC,
+				// which is the one right this call needs, and the result goes to `result` with no
+				// further check.
+				result = (int)SetSecurityInfo(phkResult,SE_OBJECT_TYPE.SE_REGISTRY_KEY,SECURITY_INFORMATION.DACL_SECURITY_INFORMATION,IntPtr.Zero,IntPtr.Zero,pAcl,IntPtr.Zero);
 			}
-			// Add the ACL to the security descriptor.
-			if(!SetSecurityDescriptorDacl(
-				ref sd,
-				true,     // bDaclPresent flag
-				new IntPtr(0),   // pDacl
-				true))    // bDaclDefaulted
+			finally
 			{
-                return;
+				// The SID and the key handle are released on every path out, early returns included.
+				if (pSid != IntPtr.Zero) FreeSid(pSid);
+				RegCloseKey(phkResult);
 			}
-			// Only the DACL is written, because DACL_SECURITY_INFORMATION is the only flag passed,
-			// so the owner and SACL stay as they were. The key was opened with just WRITE_DAC,
-			// which is the one right this call needs, and the result goes to `result` with no
-			// further check.
-			result = (int)SetSecurityInfo(phkResult,SE_OBJECT_TYPE.SE_REGISTRY_KEY,SECURITY_INFORMATION.DACL_SECURITY_INFORMATION,IntPtr.Zero,IntPtr.Zero,pAcl,IntPtr.Zero);
         }
         /// <summary>
         /// Sets the permissions for the registry key with PID 0009 so it can be deleted
@@ -413,33 +428,42 @@ namespace UDUninstall
                 return;
             // At this point, the handle to the key has been obtained.
 
-            // This is for the interactive users SID
-            byte[] localSystemAuthority = new byte[6] { 0, 0, 0, 0, 0, 5 };
-            SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(localSystemAuthority);
-            IntPtr pSid;
+            IntPtr pSid = IntPtr.Zero;
+            try
+            {
+                // This is for the interactive users SID
+                byte[] localSystemAuthority = new byte[6] { 0, 0, 0, 0, 0, 5 };
+                SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(localSystemAuthority);
 
-            if (!AllocateAndInitializeSid( ref pIdentifierAuthority, 1, (int)SECURITY_INTERACTIVE_RID,
-                                            0, 0, 0, 0, 0, 0, 0, out pSid)) return;
+                if (!AllocateAndInitializeSid( ref pIdentifierAuthority, 1, (int)SECURITY_INTERACTIVE_RID,
+                                                0, 0, 0, 0, 0, 0, 0, out pSid)) return;
 
-            byte[] pAcl;
-            uint aclLength;
+                byte[] pAcl;
+                uint aclLength;
 
-            aclLength = 28;
-            pAcl = new byte[aclLength];
-            if (!InitializeAcl(pAcl, aclLength, ACL_REVISION))
-                return;
+                aclLength = 28;
+                pAcl = new byte[aclLength];
+                if (!InitializeAcl(pAcl, aclLength, ACL_REVISION))
+                    return;
 
-            // Add the access-allowed ACE
-            if (!AddAccessAllowedAceEx(pAcl, ACL_REVISION, ACE_FLAGS.OBJECT_INHERIT_ACE |
-                ACE_FLAGS.CONTAINER_INHERIT_ACE, ACCESS_MASK.KEY_ALL_ACCESS, pSid)) 
-                return;
+                // Add the access-allowed ACE
+                if (!AddAccessAllowedAceEx(pAcl, ACL_REVISION, ACE_FLAGS.OBJECT_INHERIT_ACE |
+                    ACE_FLAGS.CONTAINER_INHERIT_ACE, ACCESS_MASK.KEY_ALL_ACCESS, pSid)) 
+                    return;
 
-            // Initialize a security descriptor.
-            SECURITY_DESCRIPTOR sd = new SECURITY_DESCRIPTOR();
-            if (!InitializeSecurityDescriptor(ref sd, SECURITY_DESCRIPTOR_REVISION)) return;
-            // Add the ACL to the security descriptor.
-            if (!SetSecurityDescriptorDacl(ref sd, true, new IntPtr(0), true)) return;
-            result = (int)SetSecurityInfo(phkResult, SE_OBJECT_TYPE.SE_REGISTRY_KEY, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION, IntPtr.Zero, IntPtr.Zero, pAcl, IntPtr.Zero);
+                // Initialize a security descriptor.
+                SECURITY_DESCRIPTOR sd = new SECURITY_DESCRIPTOR();
+                if (!InitializeSecurityDescriptor(ref sd, SECURITY_DESCRIPTOR_REVISION)) return;
+                // Add the ACL to the security descriptor.
+                if (!SetSecurityDescriptorDacl(ref sd, true, new IntPtr(0), true)) return;
+                result = (int)SetSecurityInfo(phkResult, SE_OBJECT_TYPE.SE_REGISTRY_KEY, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION, IntPtr.Zero, IntPtr.Zero, pAcl, IntPtr.Zero);
+            }
+            finally
+            {
+                // The SID and the key handle are released on every path out, early returns included.
+                if (pSid != IntPtr.Zero) FreeSid(pSid);
+                RegCloseKey(phkResult);
+            }
         }
 
         void removeOEMINFfiles()
