@@ -393,7 +393,7 @@ namespace UDUninstall
 				if(!SetSecurityDescriptorDacl(
 					ref sd,
 					true,     // bDaclPresent flag
-					new IntPtr(0),   // pDacl
+					IntPtr.Zero,   // pDacl
 					true))    // bDaclDefaulted
 				{
                     return;
@@ -455,7 +455,7 @@ namespace UDUninstall
                 SECURITY_DESCRIPTOR sd = new SECURITY_DESCRIPTOR();
                 if (!InitializeSecurityDescriptor(ref sd, SECURITY_DESCRIPTOR_REVISION)) return;
                 // Add the ACL to the security descriptor.
-                if (!SetSecurityDescriptorDacl(ref sd, true, new IntPtr(0), true)) return;
+                if (!SetSecurityDescriptorDacl(ref sd, true, IntPtr.Zero, true)) return;
                 result = (int)SetSecurityInfo(phkResult, SE_OBJECT_TYPE.SE_REGISTRY_KEY, SECURITY_INFORMATION.DACL_SECURITY_INFORMATION, IntPtr.Zero, IntPtr.Zero, pAcl, IntPtr.Zero);
             }
             finally
