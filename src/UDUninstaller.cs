@@ -338,8 +338,8 @@ namespace UDUninstall
 			try
 			{
 				// This is for the interactive users SID
-				byte[] localSystemAuthority = new byte[6] {0, 0, 0, 0, 0, 5};
-				SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(localSystemAuthority);
+				byte[] ntAuthority = new byte[6] {0, 0, 0, 0, 0, 5};
+				SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(ntAuthority);
 
 				if(!AllocateAndInitializeSid(
                       ref pIdentifierAuthority,
@@ -432,8 +432,8 @@ namespace UDUninstall
             try
             {
                 // This is for the interactive users SID
-                byte[] localSystemAuthority = new byte[6] { 0, 0, 0, 0, 0, 5 };
-                SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(localSystemAuthority);
+                byte[] ntAuthority = new byte[6] { 0, 0, 0, 0, 0, 5 };
+                SID_IDENTIFIER_AUTHORITY pIdentifierAuthority = new SID_IDENTIFIER_AUTHORITY(ntAuthority);
 
                 if (!AllocateAndInitializeSid( ref pIdentifierAuthority, 1, (int)SECURITY_INTERACTIVE_RID,
                                                 0, 0, 0, 0, 0, 0, 0, out pSid)) return;
